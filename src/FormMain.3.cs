@@ -21,23 +21,23 @@ namespace KeitaiKeyBoard
 
         public event ImeCompositionEventHandler ImeCompositionHira
         {
-            add { b += value; }
-            remove { b -= value; }
+            add { imeCompositionHandler1 += value; }
+            remove { imeCompositionHandler1 -= value; }
         }
         public event ImeCompositionEventHandler ImeCompositionKata
         {
-            add { c += value; }
-            remove { c -= value; }
+            add { imeCompositionHandler2 += value; }
+            remove { imeCompositionHandler2 -= value; }
         }
         public event ImeCompositionEventHandler ImeCompositedHira
         {
-            add { d += value; }
-            remove { d -= value; }
+            add { imeCompositionHandler3 += value; }
+            remove { imeCompositionHandler3 -= value; }
         }
         public event ImeCompositionEventHandler ImeCompositedKata
         {
-            add { f += value; }
-            remove { f -= value; }
+            add { imeCompositionHandler4 += value; }
+            remove { imeCompositionHandler4 -= value; }
         }
 
         public FormMain()
@@ -1135,6 +1135,219 @@ namespace KeitaiKeyBoard
 
         private void button1_Click(object sender, EventArgs e)
         {
+        }
+
+        /// <summary>
+        /// Reads the composition string (GCS_COMPSTR) of hIMC as IMETextBox reads the result string:
+        /// cut to compLen bytes in the system default code page. A compLen of 0 gives "".
+        /// </summary>
+        private string GetImeCompositionString(int hIMC, int compLen)
+        {
+            if (compLen <= 0)
+            {
+                return "";
+            }
+            StringBuilder CompBuf = new StringBuilder(compLen);
+            ImmGetCompositionString(hIMC, Consts.GCS_COMPSTR, CompBuf, CompBuf.Capacity);
+            byte[] bytes = Encoding.Default.GetBytes(CompBuf.ToString());
+            return Encoding.Default.GetString(bytes, 0, Math.Min(compLen, bytes.Length));
+        }
+
+        private static readonly String[] InputModeNames = { "ひらがな", "カタカナ", "全角英数", "半角英数", "数字" };
+
+        // Captions of keys 1 to 9 and 0 for each input mode, in InputMode order.
+        private static readonly String[][] KeyCaptions = {
+            new String[] { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わをん" },
+            new String[] { "ア", "カ", "サ", "タ", "ナ", "ハ", "マ", "ヤ", "ラ", "ワヲン" },
+            new String[] { "．＠－", "ＡＢＣ", "ＤＥＦ", "ＧＨＩ", "ＪＫＬ", "ＭＮＯ", "ＰＱＲＳ", "ＴＵＶ", "ＷＸＹＺ", "０" },
+            new String[] { ".@-", "ABC", "DEF", "GHI", "JKL", "MNO", "PQRS", "TUV", "WXYZ", "0" },
+            new String[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "0" },
+        };
+
+        /// <summary>
+        /// Sets the input mode and the key captions for it. The mode button shows the mode that the
+        /// next press switches to.
+        /// </summary>
+        private void ChangeInputModde(InputMode mode)
+        {
+            inputMode = mode;
+            NoFocusButton[] keys = {
+                noFocusButton_1, noFocusButton_2, noFocusButton_3, noFocusButton_4, noFocusButton_5,
+                noFocusButton_6, noFocusButton_7, noFocusButton_8, noFocusButton_9, noFocusButton_0 };
+            for (int i = 0; i < keys.Length; i++)
+            {
+                keys[i].Text = KeyCaptions[(int)mode][i];
+            }
+            noFocusButton_INPUTMODE.Text = InputModeNames[((int)mode + 1) % InputModeNames.Length];
+            activeKey = ActiveLetter.AL_NONE;
+        }
+
+        private void UpdateStatusLabel()
+        {
+            label_Status.Text = InputModeNames[(int)inputMode];
+        }
+
+        private void noFocusButton_INPUTMODE_Click(object sender, EventArgs e)
+        {
+            ChangeInputModde((InputMode)(((int)inputMode + 1) % InputModeNames.Length));
+            UpdateStatusLabel();
+        }
+
+        /// <summary>
+        /// A committed text goes to the end of the history, with the next Order.
+        /// </summary>
+        private void imeTextBox1_IMECompositionComplete(EventArgs e, string IMECompositionString)
+        {
+            this.listView_History.Items.Add(IMECompositionString);
+            HistoryInfo info = new HistoryInfo();
+            info.HistoryString = IMECompositionString;
+            info.Order = this.listView_History.Items.Count - 1;
+            dc[IMECompositionString] = info;
+            activeKey = ActiveLetter.AL_NONE;
+        }
+
+        private void listView_History_DoubleClick(object sender, EventArgs e)
+        {
+            toolStripMenuItem_Paste_Click(sender, e);
+        }
+
+        /// <summary>
+        /// Pastes the selected history entry into the text box, as Enter does with the history
+        /// focused.
+        /// </summary>
+        private void toolStripMenuItem_Paste_Click(object sender, EventArgs e)
+        {
+            if (this.listView_History.SelectedItems.Count > 0)
+            {
+                this.imeTextBox_Text.Paste(this.listView_History.SelectedItems[0].Text);
+            }
+            this.imeTextBox_Text.Select(this.imeTextBox_Text.Text.Length, 0);
+            imeTextBox_Text.Focus();
+            activeKey = ActiveLetter.AL_NONE;
+        }
+
+        private void contextMenuStrip_History_Opening(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            toolStripMenuItem_Paste.Enabled = (this.listView_History.SelectedItems.Count > 0);
+        }
+
+        private void toolStripMenuItem_Clear_Click(object sender, EventArgs e)
+        {
+            this.listView_History.Items.Clear();
+            this.dc.Clear();
+        }
+
+        /// <summary>
+        /// Saves what Form1_Load reads back: the position as DWORDs under rKeyName, and the history
+        /// in list order, one entry a line.
+        /// </summary>
+        private void FormMain_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(this.rKeyName);
+            key.SetValue("left", this.Left, RegistryValueKind.DWord);
+            key.SetValue("top", this.Top, RegistryValueKind.DWord);
+            key.Close();
+
+            StreamWriter writer = new StreamWriter(this.AppDataPath + "\\history.txt");
+            foreach (ListViewItem item in this.listView_History.Items)
+            {
+                writer.WriteLine(item.Text);
+            }
+            writer.Close();
+        }
+
+        private void noFocusButton_TextCopy_Click(object sender, EventArgs e)
+        {
+            if (this.imeTextBox_Text.Text != "")
+            {
+                Clipboard.SetText(this.imeTextBox_Text.Text);
+            }
+        }
+
+        /// <summary>
+        /// Pastes the text into the window that was in front before this keypad: through the
+        /// clipboard and Ctrl+V, with this thread's input attached to that window's thread.
+        /// </summary>
+        private void noFocusButton1_Click_1(object sender, EventArgs e)
+        {
+            noFocusButton_TextCopy_Click(sender, e);
+            int oldThreadId = GetWindowThreadProcessId(OldWindowHandle, 0);
+            AttachThreadInput(ThreadProcessId, oldThreadId, true);
+            SetForegroundWindow(OldWindowHandle);
+            KeySend.SendInputCtrlKeyUpDown(0x56);
+            AttachThreadInput(ThreadProcessId, oldThreadId, false);
+        }
+
+        private void noFocusButton_AllClear_Click(object sender, EventArgs e)
+        {
+            int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
+            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+            ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
+            this.imeTextBox_Text.Clear();
+            activeKey = ActiveLetter.AL_NONE;
+        }
+
+        private void noFocusButton_space_Click(object sender, EventArgs e)
+        {
+            if (!this.imeTextBox_Text.Focused)
+            {
+                imeTextBox_Text.Focus();
+            }
+            this.imeTextBox_Text.Paste(" ");
+            activeKey = ActiveLetter.AL_NONE;
+        }
+
+        /// <summary>
+        /// Opens the default browser on a web search for the text. On Unix the URL goes to
+        /// xdg-open, since Mono cannot open a URL with Process.Start there.
+        /// </summary>
+        private void noFocusButton_WebSearch_Click(object sender, EventArgs e)
+        {
+            String url = "https://www.google.com/search?q=" + HttpUtility.UrlEncode(this.imeTextBox_Text.Text);
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("xdg-open", url);
+                info.UseShellExecute = false;
+                System.Diagnostics.Process.Start(info);
+            }
+            else
+            {
+                System.Diagnostics.Process.Start(url);
+            }
+        }
+
+        private void button_Version_Click(object sender, EventArgs e)
+        {
+            MessageBox.Show(this.Text + "\nVersion " + Application.ProductVersion, "Version");
+        }
+
+        private void FormMain_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.ShiftKey)
+            {
+                ShiftPress = true;
+            }
+        }
+
+        private void FormMain_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.ShiftKey)
+            {
+                ShiftPress = false;
+            }
+        }
+
+        /// <summary>
+        /// A key typed into the text box ends the multi-tap cycle of the last key.
+        /// </summary>
+        private void imeTextBox_Text_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            activeKey = ActiveLetter.AL_NONE;
+        }
+
+        private void FormMain_Shown(object sender, EventArgs e)
+        {
+            this.imeTextBox_Text.Focus();
         }
     }
 }

@@ -1033,5 +1033,87 @@ namespace KeitaiKeyBoard
             // AL_W marks key 0 as active, so a repeated press moves along the cycle above.
             activeKey = ActiveLetter.AL_W;
         }
+        private void Press0Katakana() {
+            PressCycleKey("ワヲンヮ、。ー・～！？　", ActiveLetter.AL_W, ConversionKatakana);
+        }
+        private void Press0English() {
+            PressCycleKey("０", ActiveLetter.AL_NONE, ConversionFullAlphanumeric);
+        }
+        private void Press0Ascii() {
+            PressCycleKey("0", ActiveLetter.AL_NONE, ConversionAlphanumeric);
+        }
+        private void Press0Number() {
+            PressCycleKey("0", ActiveLetter.AL_NONE, ConversionAlphanumeric);
+        }
+        private void Press8Hiragana() {
+            PressCycleKey("やゆよゃゅょ", ActiveLetter.AL_Y, ConversionHiragana);
+        }
+        private void Press8Katakana() {
+            PressCycleKey("ヤユヨャュョ", ActiveLetter.AL_Y, ConversionKatakana);
+        }
+        private void Press8English() {
+            PressCycleKey("ＴＵＶｔｕｖ８", ActiveLetter.AL_TUV, ConversionFullAlphanumeric);
+        }
+        private void Press8Ascii() {
+            PressCycleKey("TUVtuv8", ActiveLetter.AL_TUV, ConversionAlphanumeric);
+        }
+        private void Press8Number() {
+            PressCycleKey("8", ActiveLetter.AL_NONE, ConversionAlphanumeric);
+        }
+        private void Press9Hiragana() {
+            PressCycleKey("らりるれろ", ActiveLetter.AL_R, ConversionHiragana);
+        }
+        private void Press9Katakana() {
+            PressCycleKey("ラリルレロ", ActiveLetter.AL_R, ConversionKatakana);
+        }
+        private void Press9English() {
+            PressCycleKey("ＷＸＹＺｗｘｙｚ９", ActiveLetter.AL_WXYZ, ConversionFullAlphanumeric);
+        }
+        private void Press9Ascii() {
+            PressCycleKey("WXYZwxyz9", ActiveLetter.AL_WXYZ, ConversionAlphanumeric);
+        }
+        private void Press9Number() {
+            PressCycleKey("9", ActiveLetter.AL_NONE, ConversionAlphanumeric);
+        }
+        /// <summary>
+        /// The rule of the Press methods above for one key: while letter is active and a
+        /// composition exists, its last character steps to the next one in cycle, wrapping to the
+        /// first; otherwise the first character of cycle is appended, the caret moves right and
+        /// letter becomes active. AL_NONE never cycles, so a key without one always appends.
+        /// </summary>
+        private void PressCycleKey(string cycle, ActiveLetter letter, uint conversion) {
+            IMETextBox wIMETextBox = imeTextBox_Text;
+
+            int himc = ImmGetContext(wIMETextBox.Handle);
+            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            string imestring = GetImeCompositionString(himc, ci_len);
+            StringBuilder str = new StringBuilder(imestring);
+
+            bool cycling = (letter != ActiveLetter.AL_NONE) && (activeKey == letter) && (0 < ci_len);
+            if (cycling) {
+                label1.Text = imestring;
+                // A last character outside the cycle is written back unchanged.
+                int index = cycle.IndexOf(getLastChar(imestring));
+                if (0 <= index) {
+                    str.Remove(str.Length - 1, 1);
+                    str.Append(cycle[(index + 1) % cycle.Length]);
+                }
+            } else {
+                str.Append(cycle[0]);
+            }
+            //Win XPの時はconversionの制御が必要
+            if (Consts.WinXP == 1) {
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmSetConversionStatus(himc, conversion, SentencePhrasePredict);
+            }
+            //未確定文字列をセットして表示をする。
+            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+            ImmReleaseContext(wIMETextBox.Handle, himc);
+
+            if (!cycling) {
+                KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+                activeKey = letter;
+            }
+        }
     }
 }

@@ -9,33 +9,6 @@ namespace KeitaiKeyBoard
 	partial class FormMain
 	{
 		
-		/// <summary>
-		/// 必要なデザイナ変数です。
-		/// </summary>
-		private System.ComponentModel.IContainer components = null;
-
-		private System.Windows.Forms.Label label1;
-		private IMETextBox imeTextBox_Text;
-
-        [DllImport("Imm32.dll")]
-        static extern int ImmGetContext(IntPtr hWnd);
-        [DllImport("Imm32.dll")]
-        static extern Boolean ImmReleaseContext(IntPtr hWnd, int hIMC);
-        private const int NI_COMPOSITIONSTR = 0x0015;
-        [DllImport("Imm32.dll")]
-        static extern int ImmGetCompositionString(int hIMC, int dwIndex, StringBuilder lpBuf, int dwBufLen);
-        [DllImport("imm32.dll", CharSet = CharSet.Unicode)]
-        private static extern bool ImmSetCompositionString(int hIMC, int iIndex, StringBuilder sComp, int iCompLen, StringBuilder sRead, int iReadLen);
-        [DllImport("imm32.dll", CharSet = CharSet.Unicode)]
-        private static extern bool ImmSetCompositionString(int hIMC, int iIndex, RECONVERTSTRING sComp, int iCompLen, StringBuilder sRead, int iReadLen);
-        [DllImport("imm32.dll")]
-        private static extern bool ImmNotifyIME(int hIMC, int iAction, int iIndex, int iValue);
-        [DllImport("imm32.dll")]
-        private static extern bool ImmSetConversionStatus(int hIMC, uint lpfdwConversion, uint lpfdwSentence);
-
-
-        private ActiveLetter activeKey = ActiveLetter.AL_NONE;
-
         private void Press6Hiragana()
         {
             // ＩＭＥ取得

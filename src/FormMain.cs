@@ -833,5 +833,67 @@ namespace KeitaiKeyBoard {
 				}
 			}
 		}
+
+		public enum InputMode
+		{
+			IM_HIRAGANA,
+			IM_KATAKANA,
+			IM_ENGLISH,
+			IM_ASCII,
+			IM_NUMBER
+		}
+
+		/// <summary>
+		/// The key whose cycle the last character of the composition belongs to. AL_A is 0.
+		/// </summary>
+		public enum ActiveLetter
+		{
+			AL_A = 0,
+			AL_K,
+			AL_S,
+			AL_T,
+			AL_N,
+			AL_H,
+			AL_M,
+			AL_Y,
+			AL_R,
+			AL_W,
+			AL_DOT,
+			AL_ABC,
+			AL_DEF,
+			AL_GHI,
+			AL_JKL,
+			AL_MNO,
+			AL_PQRS,
+			AL_TUV,
+			AL_WXYZ,
+			AL_NONE
+		}
+
+		public delegate void ImeCompositionEventHandler(EventArgs e, string IMECompositionString);
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct RECONVERTSTRING
+		{
+			public int dwSize;
+			public int dwVersion;
+			public int dwStrLen;
+			public int dwStrOffset;
+			public int dwCompStrLen;
+			public int dwCompStrOffset;
+			public int dwTargetStrLen;
+			public int dwTargetStrOffset;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct COMPOSITIONFORM
+		{
+			public int dwStyle;
+			public System.Drawing.Point ptCurrentPos;
+			public int rcAreaLeft;
+			public int rcAreaTop;
+			public int rcAreaRight;
+			public int rcAreaBottom;
+		}
 	}
 }

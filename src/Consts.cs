@@ -1,0 +1,68 @@
+using System;
+
+namespace KeitaiKeyBoard
+{
+    /// <summary>
+    /// IME と仮想キーの定数
+    /// </summary>
+    static class Consts
+    {
+        /// <summary>
+        /// 1 on Windows XP (NT 5.1), where the conversion mode has to be set again before each
+        /// composition change; 0 everywhere else.
+        /// </summary>
+        public static readonly int WinXP =
+            (Environment.OSVersion.Platform == PlatformID.Win32NT
+             && Environment.OSVersion.Version.Major == 5
+             && Environment.OSVersion.Version.Minor == 1) ? 1 : 0;
+
+        public const int GCS_COMPSTR = 0x0008;
+        public const int SCS_SETSTR = 0x0009;
+        public const int NI_COMPOSITIONSTR = 0x0015;
+        public const int IME_SMODE_PHRASEPREDICT = 0x0008;
+
+        // 仮想キーコード
+        public const int KEY_BACKSPACE = 0x08;
+        public const int KEY_ENTER = 0x0D;
+        public const int KEY_LEFT = 0x25;
+        public const int KEY_UP = 0x26;
+        public const int KEY_RIGHT = 0x27;
+        public const int KEY_DOWN = 0x28;
+    }
+
+    enum ConServionStatus
+    {
+        IME_CMODE_ALPHANUMERIC = 0x0000,
+        IME_CMODE_NATIVE = 0x0001,
+        IME_CMODE_KATAKANA = 0x0002,
+        IME_CMODE_FULLSHAPE = 0x0008,
+        IME_CMODE_ROMAN = 0x0010,
+        IME_SMODE_PHRASEPREDICT = 0x0008,
+    }
+
+    enum ImeCompositionString
+    {
+        GCS_COMPSTR = 0x0008,
+        SCS_SETSTR = 0x0009,
+    }
+
+    enum CompStr
+    {
+        SCS_SETSTR = 0x0009,
+    }
+
+    enum ImeCompositionState
+    {
+        GCS_COMPSTR = 0x0008,
+    }
+
+    enum VirtualKeyShort : ushort
+    {
+        RIGHT = 0x27,
+    }
+
+    enum VKey : short
+    {
+        VK_RIGHT = 0x27,
+    }
+}
