@@ -107,7 +107,8 @@ static void *xplatui_handle(const char *name)
 static intptr_t send_message(void *hwnd, int msg, intptr_t wparam, intptr_t lparam)
 {
     void *args[] = { &hwnd, &msg, &wparam, &lparam };
-    return *(intptr_t *)mono_object_unbox(xplatui("SendMessage", 4, args));
+    MonoObject *value = xplatui("SendMessage", 4, args);
+    return value != NULL ? *(intptr_t *)mono_object_unbox(value) : 0;
 }
 
 static void post_message(void *hwnd, int msg, intptr_t wparam, intptr_t lparam)
@@ -267,6 +268,8 @@ uint32_t SendInput(uint32_t count, const INPUT *inputs, int size)
         }
         void *focus = xplatui_handle("GetFocus");
         fprintf(stderr, "key: 0x%02X %s to window %p\n", vk, up ? "up" : "down", focus);
+        if (focus == NULL)
+            continue;
         send_message(focus, up ? WM_KEYUP : WM_KEYDOWN, vk, up ? (intptr_t)0xC0000001 : 1);
         if (!up) {
             MonoString *text = NULL;
