@@ -454,7 +454,14 @@ namespace KeitaiKeyBoard
                         ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
+                    default:
+                        ImmReleaseContext(imeTextBox_Text.Handle, context);
+                        break;
                 }
+            }
+            else
+            {
+                ImmReleaseContext(imeTextBox_Text.Handle, context);
             }
         }
 
@@ -806,7 +813,14 @@ namespace KeitaiKeyBoard
                         ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
+                    default:
+                        ImmReleaseContext(imeTextBox_Text.Handle, context);
+                        break;
                 }
+            }
+            else
+            {
+                ImmReleaseContext(imeTextBox_Text.Handle, context);
             }
         }
     }

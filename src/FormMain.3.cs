@@ -389,7 +389,14 @@ namespace KeitaiKeyBoard
                         ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
                         ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
                         break;
+                    default:
+                        ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
+                        break;
                 }
+            }
+            else
+            {
+                ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
         }
 

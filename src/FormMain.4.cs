@@ -390,8 +390,13 @@ namespace KeitaiKeyBoard
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					default:
+						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 				}
+			}
+			else
+			{
+				ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 			}
 		}
 
@@ -759,8 +764,13 @@ namespace KeitaiKeyBoard
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					default:
+						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 				}
+			}
+			else
+			{
+				ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 			}
 		}
 	}

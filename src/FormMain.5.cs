@@ -18,8 +18,7 @@ namespace KeitaiKeyBoard
 
             int iComp = ImmGetCompositionString(hIMC,
                 (int)ImeCompositionString.GCS_COMPSTR, null, 0);
-            // When there is no pending composition, nothing is changed and the context obtained
-            // above is not released on this path.
+            // When there is no pending composition, nothing is changed.
             if (0 < iComp)
             {
 				string compStr = GetImeCompositionString(
@@ -29,8 +28,8 @@ namespace KeitaiKeyBoard
                 // Only the last character is examined. Earlier characters in the composition are
                 // copied through unchanged.
                 char last = this.getLastChar(compStr);
-                // When activeKey is not one of the seven letter groups, no case applies, so the
-                // IME is left untouched and the context is not released.
+                // When activeKey is not one of the letter groups, no case applies, so the IME is
+                // left untouched.
                 switch (this.activeKey)
                 {
                     case ActiveLetter.AL_ABC:
@@ -378,7 +377,14 @@ namespace KeitaiKeyBoard
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
+                    default:
+                        ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
+                        break;
                 }
+            }
+            else
+            {
+                ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
             }
         }
 
@@ -393,8 +399,7 @@ namespace KeitaiKeyBoard
 
             int iComp = ImmGetCompositionString(hIMC,
                 (int)ImeCompositionString.GCS_COMPSTR, null, 0);
-            // As in the full-width version, an empty composition returns without releasing the
-            // context.
+            // As in the full-width version, an empty composition changes nothing.
             if (0 < iComp)
             {
 				string compStr = GetImeCompositionString(
@@ -739,7 +744,14 @@ namespace KeitaiKeyBoard
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
+                    default:
+                        ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
+                        break;
                 }
+            }
+            else
+            {
+                ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
             }
         }
 

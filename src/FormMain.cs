@@ -828,9 +828,14 @@ namespace KeitaiKeyBoard {
 					// When no row key is active, nothing is written back to the composition.
 					default:
 						{
+							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
 							return;
 						}
 				}
+			}
+			else
+			{
+				FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
 			}
 		}
 

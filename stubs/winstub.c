@@ -62,6 +62,7 @@ typedef struct {
 static char composition[TEXT_SIZE];
 static char result[TEXT_SIZE];
 static void *ime_window;
+static int contexts_held;
 static uint32_t conversion_mode, sentence_mode;
 
 static MonoClass *forms_class(const char *name)
@@ -165,12 +166,21 @@ static void commit(void)
 int ImmGetContext(void *hwnd)
 {
     ime_window = hwnd;
+    contexts_held++;
     return 1;
 }
 
 int ImmReleaseContext(void *hwnd, int himc)
 {
+    contexts_held--;
     return 1;
+}
+
+/* Not in imm32.dll: how many contexts ImmGetContext gave out that ImmReleaseContext has not
+ * taken back, for the tests to see that the program releases every one it takes. */
+int winstub_contexts_held(void)
+{
+    return contexts_held;
 }
 
 /* With length 0 the size in bytes; else at most length bytes are copied. Mono's buffer for
