@@ -1131,11 +1131,10 @@ namespace KeitaiKeyBoard
             ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
 
-            // Array.Copy needs the encoded text to be at least CompLen bytes long; if it is
-            // shorter, the copy throws instead of returning a shorter string.
+            // An encoded text shorter than CompLen bytes is copied whole.
             byte[] bytes = Encoding.Default.GetBytes(CompBuf.ToString());
-            byte[] newbytes = new byte[CompLen];
-            Array.Copy(bytes, 0, newbytes, 0, CompLen);
+            byte[] newbytes = new byte[Math.Min(CompLen, bytes.Length)];
+            Array.Copy(bytes, 0, newbytes, 0, newbytes.Length);
 
             return Encoding.Default.GetString(newbytes);
         }

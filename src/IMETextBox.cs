@@ -102,8 +102,8 @@ namespace KeitaiKeyBoard {
             // Round-tripping through Encoding.Default lets the copy below work in bytes rather
             // than characters.
             byte[] bytes = Encoding.Default.GetBytes(CompositionStringBuilder.ToString());
-            byte[] bytesResult = new byte[strLen];
-            Array.Copy(bytes, 0, bytesResult, 0, strLen);
+            byte[] bytesResult = new byte[Math.Min(strLen, bytes.Length)];
+            Array.Copy(bytes, 0, bytesResult, 0, bytesResult.Length);
             string CompositionString = Encoding.Default.GetString(bytesResult);
             return CompositionString;
         }
