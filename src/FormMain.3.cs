@@ -431,12 +431,13 @@ namespace KeitaiKeyBoard
         {
             ThreadProcessId = GetWindowThreadProcessId(this.Handle, 0);
             OldWindowHandle = System.IntPtr.Zero;
+            RegistryKey key = null;
             try
             {
                 // OpenSubKey returns null when the key has never been written. The null key then
                 // raises the NullReferenceException that is caught below, which puts the window at
                 // the top-left corner.
-                RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(this.rKeyName);
+                key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(this.rKeyName);
 
                 // The unboxing cast requires the values to be stored as DWORDs. A missing value
                 // also ends up in the NullReferenceException path, but a value of any other type
@@ -460,8 +461,6 @@ namespace KeitaiKeyBoard
                     left = 0;
                 }
 
-                // The key is closed only on the success path; when an exception is thrown, the key
-                // is never opened or has already been read.
                 key.Close();
 
                 this.Left = left;
@@ -469,6 +468,11 @@ namespace KeitaiKeyBoard
             }
             catch (System.NullReferenceException)
             {
+                // A key without a stored position is closed here.
+                if (key != null)
+                {
+                    key.Close();
+                }
                 this.Left = 0;
                 this.Top = 0;
             }
