@@ -40,7 +40,7 @@ namespace KeitaiKeyBoard
             this.noFocusButton_CONVERT = new NoFocusButton();
             this.noFocusButton_PREV = new NoFocusButton();
             this.noFocusButton_0 = new NoFocusButton();
-            this.noFocusButton_DAKTEN = new NoFocusButton();
+            this.noFocusButton_DAKUTEN = new NoFocusButton();
             this.noFocusButton_9 = new NoFocusButton();
             this.noFocusButton_8 = new NoFocusButton();
             this.noFocusButton_7 = new NoFocusButton();
@@ -152,7 +152,7 @@ namespace KeitaiKeyBoard
             this.noFocusButton_Paste.TabIndex = 20;
             this.noFocusButton_Paste.Text = "貼り付け";
             this.noFocusButton_Paste.UseVisualStyleBackColor = true;
-            this.noFocusButton_Paste.Click += new System.EventHandler(this.noFocusButton1_Click_1);
+            this.noFocusButton_Paste.Click += new System.EventHandler(this.noFocusButton_Paste_Click);
             // 
             // imeTextBox_Text
             // 
@@ -166,7 +166,7 @@ namespace KeitaiKeyBoard
             this.imeTextBox_Text.Size = new System.Drawing.Size(183, 112);
             this.imeTextBox_Text.TabIndex = 34;
             this.imeTextBox_Text.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.imeTextBox_Text_KeyPress);
-            this.imeTextBox_Text.IMECompositionComplete += new IMETextBox.IMECompleteEventHandler(this.imeTextBox1_IMECompositionComplete);
+            this.imeTextBox_Text.IMECompositionComplete += new IMETextBox.IMECompleteEventHandler(this.imeTextBox_Text_IMECompositionComplete);
             // 
             // noFocusButton_AllClear
             // 
@@ -229,7 +229,7 @@ namespace KeitaiKeyBoard
             this.noFocusButton_ENTER.Size = new System.Drawing.Size(58, 28);
             this.noFocusButton_ENTER.TabIndex = 0;
             this.noFocusButton_ENTER.UseVisualStyleBackColor = true;
-            this.noFocusButton_ENTER.Click += new System.EventHandler(this.noFocusButton21_Click);
+            this.noFocusButton_ENTER.Click += new System.EventHandler(this.noFocusButton_ENTER_Click);
             // 
             // noFocusButton_DOWN
             // 
@@ -307,17 +307,17 @@ namespace KeitaiKeyBoard
             this.noFocusButton_0.UseVisualStyleBackColor = true;
             this.noFocusButton_0.Click += new System.EventHandler(this.noFocusButton0_Click);
             // 
-            // noFocusButton_DAKTEN
+            // noFocusButton_DAKUTEN
             // 
-            this.noFocusButton_DAKTEN.Font = new System.Drawing.Font("MS UI Gothic", 7F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
-            this.noFocusButton_DAKTEN.Location = new System.Drawing.Point(11, 565);
-            this.noFocusButton_DAKTEN.Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
-            this.noFocusButton_DAKTEN.Name = "noFocusButton_DAKTEN";
-            this.noFocusButton_DAKTEN.Size = new System.Drawing.Size(58, 32);
-            this.noFocusButton_DAKTEN.TabIndex = 17;
-            this.noFocusButton_DAKTEN.Text = "゛゜小文字 ";
-            this.noFocusButton_DAKTEN.UseVisualStyleBackColor = true;
-            this.noFocusButton_DAKTEN.Click += new System.EventHandler(this.noFocusButton_DAKTEN_Click);
+            this.noFocusButton_DAKUTEN.Font = new System.Drawing.Font("MS UI Gothic", 7F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
+            this.noFocusButton_DAKUTEN.Location = new System.Drawing.Point(11, 565);
+            this.noFocusButton_DAKUTEN.Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
+            this.noFocusButton_DAKUTEN.Name = "noFocusButton_DAKUTEN";
+            this.noFocusButton_DAKUTEN.Size = new System.Drawing.Size(58, 32);
+            this.noFocusButton_DAKUTEN.TabIndex = 17;
+            this.noFocusButton_DAKUTEN.Text = "゛゜小文字 ";
+            this.noFocusButton_DAKUTEN.UseVisualStyleBackColor = true;
+            this.noFocusButton_DAKUTEN.Click += new System.EventHandler(this.noFocusButton_DAKUTEN_Click);
             // 
             // noFocusButton_9
             // 
@@ -454,7 +454,7 @@ namespace KeitaiKeyBoard
             this.Controls.Add(this.noFocusButton_CONVERT);
             this.Controls.Add(this.noFocusButton_PREV);
             this.Controls.Add(this.noFocusButton_0);
-            this.Controls.Add(this.noFocusButton_DAKTEN);
+            this.Controls.Add(this.noFocusButton_DAKUTEN);
             this.Controls.Add(this.noFocusButton_9);
             this.Controls.Add(this.noFocusButton_8);
             this.Controls.Add(this.noFocusButton_7);
@@ -470,7 +470,7 @@ namespace KeitaiKeyBoard
             this.MaximizeBox = false;
             this.Name = "FormMain";
             this.Text = "cyvoDex けーたい きーぼーど";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.FormMain_Load);
             this.Shown += new System.EventHandler(this.FormMain_Shown);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.FormMain_FormClosed);
             this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.FormMain_KeyUp);

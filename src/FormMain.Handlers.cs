@@ -427,7 +427,7 @@ namespace KeitaiKeyBoard
         /// Restores the saved position, loads the history, and selects hiragana as the starting
         /// input mode.
         /// </summary>
-        private void Form1_Load(object sender, EventArgs e)
+        private void FormMain_Load(object sender, EventArgs e)
         {
             ThreadProcessId = GetWindowThreadProcessId(this.Handle, 0);
             OldWindowHandle = System.IntPtr.Zero;
@@ -478,7 +478,7 @@ namespace KeitaiKeyBoard
             }
             // The dictionary is keyed by the history text, so a line that appears more than once
             // keeps only its last occurrence, together with that later Order.
-            this.dc = new Dictionary<string, HistoryInfo>();
+            this.historyInfos = new Dictionary<string, HistoryInfo>();
             this.AppPath = System.IO.Path.GetDirectoryName(Application.ExecutablePath);
             this.AppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\cyvoDex\\KeitaiKeyboard";
             if (!System.IO.Directory.Exists(this.AppDataPath))
@@ -498,7 +498,7 @@ namespace KeitaiKeyBoard
                     HistoryInfo info = new HistoryInfo();
                     info.HistoryString = str;
                     info.Order = num;
-                    dc[str] = info;
+                    historyInfos[str] = info;
                     num++;
                 }
                 reader.Close();
@@ -506,7 +506,7 @@ namespace KeitaiKeyBoard
             // The entries are copied into a list because a dictionary has no order of its own.
             // HistoryCompare decides the display order from the stored entries.
             List<KeyValuePair<string, HistoryInfo>> historyList
-                = new List<KeyValuePair<string, HistoryInfo>>(dc);
+                = new List<KeyValuePair<string, HistoryInfo>>(historyInfos);
             HistoryCompare compare = new HistoryCompare();
             historyList.Sort(compare);
 
@@ -517,7 +517,7 @@ namespace KeitaiKeyBoard
             // The window stays on top so that the keypad stays visible over the window being typed
             // into.
             this.TopMost = true;
-            ChangeInputModde(InputMode.IM_HIRAGANA);
+            ChangeInputMode(InputMode.IM_HIRAGANA);
             UpdateStatusLabel();
         }
 
@@ -891,7 +891,7 @@ namespace KeitaiKeyBoard
         /// <summary>
         /// Acts as a paste button when the history list has focus, and as Enter otherwise.
         /// </summary>
-        private void noFocusButton21_Click(object sender, EventArgs e)
+        private void noFocusButton_ENTER_Click(object sender, EventArgs e)
         {
             if (listView_History.Focused == true)
             {
@@ -1082,7 +1082,7 @@ namespace KeitaiKeyBoard
         /// <summary>
         /// Applies the dakuten key in the handler for the active input mode.
         /// </summary>
-        private void noFocusButton_DAKTEN_Click(object sender, EventArgs e)
+        private void noFocusButton_DAKUTEN_Click(object sender, EventArgs e)
         {
             if (!this.imeTextBox_Text.Focused)
             {
@@ -1114,7 +1114,7 @@ namespace KeitaiKeyBoard
         /// Reads the composition string with a buffer sized from the byte length that the first
         /// call reports. The result is then cut to CompLen bytes in the system default code page.
         /// </summary>
-        private string GetIMECopmpositionString()
+        private string GetIMECompositionString()
         {
             IntPtr hwnd = GetForegroundWindow();
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
@@ -1178,7 +1178,7 @@ namespace KeitaiKeyBoard
         /// Sets the input mode and the key captions for it. The mode button shows the mode that the
         /// next press switches to.
         /// </summary>
-        private void ChangeInputModde(InputMode mode)
+        private void ChangeInputMode(InputMode mode)
         {
             inputMode = mode;
             NoFocusButton[] keys = {
@@ -1199,20 +1199,20 @@ namespace KeitaiKeyBoard
 
         private void noFocusButton_INPUTMODE_Click(object sender, EventArgs e)
         {
-            ChangeInputModde((InputMode)(((int)inputMode + 1) % InputModeNames.Length));
+            ChangeInputMode((InputMode)(((int)inputMode + 1) % InputModeNames.Length));
             UpdateStatusLabel();
         }
 
         /// <summary>
         /// A committed text goes to the end of the history, with the next Order.
         /// </summary>
-        private void imeTextBox1_IMECompositionComplete(EventArgs e, string IMECompositionString)
+        private void imeTextBox_Text_IMECompositionComplete(EventArgs e, string IMECompositionString)
         {
             this.listView_History.Items.Add(IMECompositionString);
             HistoryInfo info = new HistoryInfo();
             info.HistoryString = IMECompositionString;
             info.Order = this.listView_History.Items.Count - 1;
-            dc[IMECompositionString] = info;
+            historyInfos[IMECompositionString] = info;
             activeKey = ActiveLetter.AL_NONE;
         }
 
@@ -1244,11 +1244,11 @@ namespace KeitaiKeyBoard
         private void toolStripMenuItem_Clear_Click(object sender, EventArgs e)
         {
             this.listView_History.Items.Clear();
-            this.dc.Clear();
+            this.historyInfos.Clear();
         }
 
         /// <summary>
-        /// Saves what Form1_Load reads back: the position as DWORDs under rKeyName, and the history
+        /// Saves what FormMain_Load reads back: the position as DWORDs under rKeyName, and the history
         /// in list order, one entry a line.
         /// </summary>
         private void FormMain_FormClosed(object sender, FormClosedEventArgs e)
@@ -1278,7 +1278,7 @@ namespace KeitaiKeyBoard
         /// Pastes the text into the window that was in front before this keypad: through the
         /// clipboard and Ctrl+V, with this thread's input attached to that window's thread.
         /// </summary>
-        private void noFocusButton1_Click_1(object sender, EventArgs e)
+        private void noFocusButton_Paste_Click(object sender, EventArgs e)
         {
             noFocusButton_TextCopy_Click(sender, e);
             int oldThreadId = GetWindowThreadProcessId(OldWindowHandle, 0);

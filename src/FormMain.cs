@@ -103,7 +103,7 @@ namespace KeitaiKeyBoard {
 
 		private FormMain.ImeCompositionEventHandler imeCompositionHandler4;
 
-		private Dictionary<string, HistoryInfo> dc;
+		private Dictionary<string, HistoryInfo> historyInfos;
 		private int ThreadProcessId;
 
 		private IntPtr OldWindowHandle;
@@ -123,7 +123,7 @@ namespace KeitaiKeyBoard {
 		private KeitaiKeyBoard.NoFocusButton noFocusButton_7;
 		private KeitaiKeyBoard.NoFocusButton noFocusButton_8;
 		private KeitaiKeyBoard.NoFocusButton noFocusButton_9;
-		private KeitaiKeyBoard.NoFocusButton noFocusButton_DAKTEN;
+		private KeitaiKeyBoard.NoFocusButton noFocusButton_DAKUTEN;
 		private KeitaiKeyBoard.NoFocusButton noFocusButton_0;
 		private KeitaiKeyBoard.NoFocusButton noFocusButton_PREV;
 		private KeitaiKeyBoard.NoFocusButton noFocusButton_CONVERT;
