@@ -29,40 +29,4 @@ namespace KeitaiKeyBoard
         public const int KEY_RIGHT = 0x27;
         public const int KEY_DOWN = 0x28;
     }
-
-    enum ConServionStatus
-    {
-        IME_CMODE_ALPHANUMERIC = 0x0000,
-        IME_CMODE_NATIVE = 0x0001,
-        IME_CMODE_KATAKANA = 0x0002,
-        IME_CMODE_FULLSHAPE = 0x0008,
-        IME_CMODE_ROMAN = 0x0010,
-        IME_SMODE_PHRASEPREDICT = 0x0008,
-    }
-
-    enum ImeCompositionString
-    {
-        GCS_COMPSTR = 0x0008,
-        SCS_SETSTR = 0x0009,
-    }
-
-    enum CompStr
-    {
-        SCS_SETSTR = 0x0009,
-    }
-
-    enum ImeCompositionState
-    {
-        GCS_COMPSTR = 0x0008,
-    }
-
-    enum VirtualKeyShort : ushort
-    {
-        RIGHT = 0x27,
-    }
-
-    enum VKey : short
-    {
-        VK_RIGHT = 0x27,
-    }
 }

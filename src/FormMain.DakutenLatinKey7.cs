@@ -17,7 +17,7 @@ namespace KeitaiKeyBoard
             int hIMC = ImmGetContext(imeTextBox_Text.Handle);
 
             int iComp = ImmGetCompositionString(hIMC,
-                (int)ImeCompositionString.GCS_COMPSTR, null, 0);
+                GCS_COMPSTR, null, 0);
             // When there is no pending composition, nothing is changed.
             if (0 < iComp)
             {
@@ -69,14 +69,14 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
                         // The length is given in bytes. StringBuilder holds UTF-16, so two bytes
                         // per char; for example, three pending chars pass 6. The written string
                         // replaces the whole composition, not just the last character.
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         // The context is released inside each case branch. A group added to the
                         // outer switch must release it too.
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
@@ -116,11 +116,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -155,11 +155,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -194,11 +194,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -233,11 +233,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -282,11 +282,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -321,11 +321,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -369,11 +369,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -398,7 +398,7 @@ namespace KeitaiKeyBoard
             int hIMC = ImmGetContext(imeTextBox_Text.Handle);
 
             int iComp = ImmGetCompositionString(hIMC,
-                (int)ImeCompositionString.GCS_COMPSTR, null, 0);
+                GCS_COMPSTR, null, 0);
             // As in the full-width version, an empty composition changes nothing.
             if (0 < iComp)
             {
@@ -445,11 +445,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -485,11 +485,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -524,11 +524,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -563,11 +563,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -602,11 +602,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -649,11 +649,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -688,11 +688,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -736,11 +736,11 @@ namespace KeitaiKeyBoard
                         if (Consts.WinXP == 1)
                         {
                             ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                                (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                            ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                                IME_SMODE_PHRASEPREDICT);
                         }
 
-                        ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                        ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                         break;
@@ -764,7 +764,7 @@ namespace KeitaiKeyBoard
             int hIMC = ImmGetContext(imeTextBox_Text.Handle);
 
             int iComp = ImmGetCompositionString(hIMC,
-                (int)ImeCompositionString.GCS_COMPSTR, null, 0);
+                GCS_COMPSTR, null, 0);
 			// There is no guard on iComp here. The rest of this method relies on
 			// GetImeCompositionString handling a zero length, so that the asterisk becomes the
 			// only character.
@@ -777,11 +777,11 @@ namespace KeitaiKeyBoard
             if (Consts.WinXP == 1)
             {
                 ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                    (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                    IME_SMODE_PHRASEPREDICT);
             }
 
-            ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+            ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
             ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
             // Activity is reset so that the next key press always appends instead of cycling the
@@ -798,7 +798,7 @@ namespace KeitaiKeyBoard
             int hIMC = ImmGetContext(imeTextBox_Text.Handle);
 
             int iComp = ImmGetCompositionString(hIMC,
-                (int)ImeCompositionString.GCS_COMPSTR, null, 0);
+                GCS_COMPSTR, null, 0);
 
             // Both conditions are needed. An active M with an empty composition, for example after
             // it was committed, must start a new ま instead of reading a character that is not
@@ -840,13 +840,13 @@ namespace KeitaiKeyBoard
                     ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
                     // On XP the native, Roman and full-width flags together select hiragana input,
                     // so the IME does not re-convert the replaced kana.
-                    ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE |
-                        (uint)ConServionStatus.IME_CMODE_ROMAN |
-                        (uint)ConServionStatus.IME_CMODE_NATIVE,
-                        (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                    ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE |
+                        IME_CMODE_ROMAN |
+                        IME_CMODE_NATIVE,
+                        IME_SMODE_PHRASEPREDICT);
                 }
 
-                ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
             }
             else
@@ -861,19 +861,19 @@ namespace KeitaiKeyBoard
                 if (Consts.WinXP == 1)
                 {
                     ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE |
-                        (uint)ConServionStatus.IME_CMODE_ROMAN |
-                        (uint)ConServionStatus.IME_CMODE_NATIVE,
-                        (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                    ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE |
+                        IME_CMODE_ROMAN |
+                        IME_CMODE_NATIVE,
+                        IME_SMODE_PHRASEPREDICT);
                 }
 
-                ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                 // The Right arrow is sent after the write so that the caret sits past the new
                 // character. The state is set afterwards, so the next press of 7 cycles instead of
                 // appending.
-                KeySend.SendInputKeyUpDown((short)VKey.VK_RIGHT);
+                KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
                 this.activeKey = ActiveLetter.AL_M;
             }
         }
@@ -886,7 +886,7 @@ namespace KeitaiKeyBoard
             int hIMC = ImmGetContext(imeTextBox_Text.Handle);
 
             int iComp = ImmGetCompositionString(hIMC,
-                (int)ImeCompositionString.GCS_COMPSTR, null, 0);
+                GCS_COMPSTR, null, 0);
 
             if (this.activeKey == ActiveLetter.AL_M && iComp > 0)
             {
@@ -924,14 +924,14 @@ namespace KeitaiKeyBoard
                     ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
                     // The katakana flag must stay in this mode set, or the IME would hold the row
                     // in hiragana.
-                    ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE |
-                        (uint)ConServionStatus.IME_CMODE_KATAKANA |
-                        (uint)ConServionStatus.IME_CMODE_NATIVE |
-                        (uint)ConServionStatus.IME_CMODE_ROMAN,
-                        (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                    ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE |
+                        IME_CMODE_KATAKANA |
+                        IME_CMODE_NATIVE |
+                        IME_CMODE_ROMAN,
+                        IME_SMODE_PHRASEPREDICT);
                 }
 
-                ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
             }
             else
@@ -945,19 +945,19 @@ namespace KeitaiKeyBoard
                 if (Consts.WinXP == 1)
                 {
                     ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE |
-                        (uint)ConServionStatus.IME_CMODE_KATAKANA |
-                        (uint)ConServionStatus.IME_CMODE_NATIVE |
-                        (uint)ConServionStatus.IME_CMODE_ROMAN,
-                        (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                    ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE |
+                        IME_CMODE_KATAKANA |
+                        IME_CMODE_NATIVE |
+                        IME_CMODE_ROMAN,
+                        IME_SMODE_PHRASEPREDICT);
                 }
 
-                ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
                 // The caret is advanced and M is recorded as active, so that a second press cycles
                 // マ.
-                KeySend.SendInputKeyUpDown((short)VKey.VK_RIGHT);
+                KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
                 this.activeKey = ActiveLetter.AL_M;
             }
         }
@@ -972,7 +972,7 @@ namespace KeitaiKeyBoard
             int hIMC = ImmGetContext(imeTextBox_Text.Handle);
 
             int iComp = ImmGetCompositionString(hIMC,
-                (int)ImeCompositionString.GCS_COMPSTR, null, 0);
+                GCS_COMPSTR, null, 0);
 
             // The state shares AL_PQRS with the case-toggle group, so a toggled letter such as ｓ
             // still continues the cycle, to ７.
@@ -1029,11 +1029,11 @@ namespace KeitaiKeyBoard
                 if (Consts.WinXP == 1)
                 {
                     ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-					ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-						(int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+					ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+						IME_SMODE_PHRASEPREDICT);
                 }
 
-                ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
             }
             else
@@ -1048,14 +1048,14 @@ namespace KeitaiKeyBoard
                 if (Consts.WinXP == 1)
                 {
                     ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_FULLSHAPE,
-                        (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                    ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
+                        IME_SMODE_PHRASEPREDICT);
                 }
 
-                ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
-                KeySend.SendInputKeyUpDown((short)VKey.VK_RIGHT);
+                KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
                 this.activeKey = ActiveLetter.AL_PQRS;
             }
         }
@@ -1068,7 +1068,7 @@ namespace KeitaiKeyBoard
             int hIMC = ImmGetContext(imeTextBox_Text.Handle);
 
             int iComp = ImmGetCompositionString(hIMC,
-                (int)ImeCompositionString.GCS_COMPSTR, null, 0);
+                GCS_COMPSTR, null, 0);
 
             if (activeKey == ActiveLetter.AL_PQRS && iComp > 0)
             {
@@ -1122,11 +1122,11 @@ namespace KeitaiKeyBoard
                 if (Consts.WinXP == 1)
                 {
                     ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                        (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                    ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                        IME_SMODE_PHRASEPREDICT);
                 }
 
-                ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
             }
             else
@@ -1140,14 +1140,14 @@ namespace KeitaiKeyBoard
                 if (Consts.WinXP == 1)
                 {
                     ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                        (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                    ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                        IME_SMODE_PHRASEPREDICT);
                 }
 
-                ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
-                KeySend.SendInputKeyUpDown((short)VKey.VK_RIGHT);
+                KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
                 this.activeKey = ActiveLetter.AL_PQRS;
             }
         }
@@ -1160,7 +1160,7 @@ namespace KeitaiKeyBoard
             int hIMC = ImmGetContext(imeTextBox_Text.Handle);
 
             int iComp = ImmGetCompositionString(hIMC,
-                (int)ImeCompositionString.GCS_COMPSTR, null, 0);
+                GCS_COMPSTR, null, 0);
             string compStr = GetImeCompositionString(
                     hIMC, iComp);
             System.Text.StringBuilder s = new StringBuilder(compStr);
@@ -1170,16 +1170,16 @@ namespace KeitaiKeyBoard
             if (Consts.WinXP == 1)
             {
                 ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                ImmSetConversionStatus(hIMC, (uint)ConServionStatus.IME_CMODE_ALPHANUMERIC,
-                    (int)ConServionStatus.IME_SMODE_PHRASEPREDICT);
+                ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
+                    IME_SMODE_PHRASEPREDICT);
             }
 
-            ImmSetCompositionString(hIMC, (int)ImeCompositionString.SCS_SETSTR, s, s.Length * 2, null, 0);
+            ImmSetCompositionString(hIMC, SCS_SETSTR, s, s.Length * 2, null, 0);
             ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 
             // The caret is advanced past the digit. Setting the state to none means that a
             // following letter key appends rather than cycling.
-            KeySend.SendInputKeyUpDown((short)VKey.VK_RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_NONE;
         }
     }

@@ -491,7 +491,7 @@ namespace KeitaiKeyBoard
             // IMEコンテキスト取得
             int imeCon = ImmGetContext(imeTextBox_Text.Handle);
             // 文字列取得
-            int checkRes = ImmGetCompositionString(imeCon, (int)Consts.GCS_COMPSTR, null, 0);
+            int checkRes = ImmGetCompositionString(imeCon, Consts.GCS_COMPSTR, null, 0);
 
             // Cycle only when the previous key was also さ and a composition string exists; a zero
             // or negative length means nothing is being composed, so a fresh さ is appended.
@@ -531,13 +531,13 @@ namespace KeitaiKeyBoard
                 //expense work around for Windows XP.  
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(imeCon, (int)Consts.NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, 4, 0);
                     ImmSetConversionStatus(imeCon, 25, 8);
                 }
 
                 // The length is in bytes, two per UTF-16 char, so a three-character string passes
                 // 6.
-                ImmSetCompositionString(imeCon, (int)Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
+                ImmSetCompositionString(imeCon, Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
                 // Every ImmGetContext is paired with this release on both branches; an early
                 // return added above would leak the context.
                 ImmReleaseContext(imeTextBox_Text.Handle, imeCon);
@@ -552,11 +552,11 @@ namespace KeitaiKeyBoard
                 //expense work around for Windows XP.  
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(imeCon, (int)Consts.NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, 4, 0);
                     ImmSetConversionStatus(imeCon, 25, 8);
                 }
 
-                ImmSetCompositionString(imeCon, (int)Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
+                ImmSetCompositionString(imeCon, Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, imeCon);
                 // 右矢印キー
                 KeySend.SendInputKeyUpDown(0x27);
@@ -576,7 +576,7 @@ namespace KeitaiKeyBoard
             // IMEコンテキスト取得
             int imeCon = ImmGetContext(imeTextBox_Text.Handle);
             // 文字列取得
-            int checkRes = ImmGetCompositionString(imeCon, (int)Consts.GCS_COMPSTR, null, 0);
+            int checkRes = ImmGetCompositionString(imeCon, Consts.GCS_COMPSTR, null, 0);
 
             // The same rule as hiragana mode: cycle only on a repeated さ key with a non-empty
             // composition.
@@ -614,12 +614,12 @@ namespace KeitaiKeyBoard
                 //expense work around for Windows XP.  
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(imeCon, (int)Consts.NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, 4, 0);
                     ImmSetConversionStatus(imeCon, 27, 8);
                 }
 
                 // Byte length again, two per char.
-                ImmSetCompositionString(imeCon, (int)Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
+                ImmSetCompositionString(imeCon, Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, imeCon);
             }
             else
@@ -632,11 +632,11 @@ namespace KeitaiKeyBoard
                 //expense work around for Windows XP.  
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(imeCon, (int)Consts.NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, 4, 0);
                     ImmSetConversionStatus(imeCon, 27, 8);
                 }
 
-                ImmSetCompositionString(imeCon, (int)Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
+                ImmSetCompositionString(imeCon, Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
                 ImmReleaseContext(imeTextBox_Text.Handle, imeCon);
                 // 右矢印キー
                 KeySend.SendInputKeyUpDown(0x27);

@@ -37,7 +37,7 @@ namespace KeitaiKeyBoard
             // the pending composition string rather than copying it. A result of 0 means nothing
             // is pending, so the cycling branch is skipped and the first letter of the key is
             // appended instead.
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             // Cycling happens only when the previous press was this key group (AL_DEF) and some
             // composition text is pending. Any other state falls through and appends a fresh 'Ｄ'.
@@ -94,7 +94,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 // Every ImmGetContext must be matched by a release on every exit path. This early
                 // return therefore releases the context itself.
                 ImmReleaseContext(wIMETextBox.Handle, himc);
@@ -113,12 +113,12 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
             // The RIGHT key is sent only when a new character is appended, never while cycling.
             // This keeps each step of a cycle on the same last character.
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             // Remembering the key group is what lets the next press of this key take the cycling
             // branch instead of appending again.
             activeKey = ActiveLetter.AL_DEF;
@@ -134,7 +134,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             if ((activeKey == ActiveLetter.AL_DEF) && (0 < ci_len)) {
 
@@ -180,7 +180,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -195,10 +195,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_DEF;
         }
         /// <summary>
@@ -210,7 +210,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             //未確定の文字列を取得
             string imeCompositionString1 = GetImeCompositionString(himc, ci_len);
@@ -222,10 +222,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             // AL_NONE means no key group is active. The next press of any key therefore appends
             // rather than cycling the digit just entered.
             activeKey = ActiveLetter.AL_NONE;
@@ -240,7 +240,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             // Hiragana and katakana for key 2 share AL_K. A katakana char left pending while in
             // hiragana mode matches no case and stays unchanged.
@@ -279,7 +279,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -294,10 +294,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_K;
         }
         /// <summary>
@@ -310,7 +310,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             if ((activeKey == ActiveLetter.AL_K) && (0 < ci_len)) {
                 string imestring = GetImeCompositionString(himc, ci_len);
@@ -347,7 +347,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionKatakana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -362,10 +362,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionKatakana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_K;
         }
         /// <summary>
@@ -377,7 +377,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             if ((activeKey == ActiveLetter.AL_ABC) && (0 < ci_len)) {
 
@@ -425,7 +425,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -440,10 +440,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_ABC;
         }
         /// <summary>
@@ -456,7 +456,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             if ((activeKey == ActiveLetter.AL_ABC) && (0 < ci_len)) {
                 string imestring = GetImeCompositionString(himc, ci_len);
@@ -502,7 +502,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -517,10 +517,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_ABC;
         }
         /// <summary>
@@ -532,7 +532,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             //未確定の文字列を取得
             string imeCompositionString1 = GetImeCompositionString(himc, ci_len);
@@ -544,10 +544,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_NONE;
         }
         /// <summary>
@@ -565,7 +565,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             // The comparison is with the literal 0, so it matches whichever ActiveLetter member
             // has the underlying value zero. The append path below stores AL_A.
@@ -627,7 +627,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -648,10 +648,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc , (int)CompStr.SCS_SETSTR , strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc , SCS_SETSTR , strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_A;
         }
         /// <summary>
@@ -664,7 +664,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             // This uses the same literal-0 comparison as Press1Hiragana, while the append path
             // stores AL_A.
@@ -724,7 +724,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionKatakana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -739,10 +739,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionKatakana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc , (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc , SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_A;
         }
         /// <summary>
@@ -754,7 +754,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             if ((activeKey == ActiveLetter.AL_DOT) && (0 < ci_len)) {
                 string imestring = GetImeCompositionString(himc, ci_len);
@@ -804,7 +804,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -819,10 +819,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_DOT;
         }
         /// <summary>
@@ -834,7 +834,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             if ((activeKey == ActiveLetter.AL_DOT) && (0 < ci_len)) {
                 string imestring = GetImeCompositionString(himc, ci_len);
@@ -883,7 +883,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -898,10 +898,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_DOT;
         }
         /// <summary>
@@ -913,7 +913,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             //未確定の文字列を取得
             string imeCompositionString1 = GetImeCompositionString(himc, ci_len);
@@ -925,10 +925,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             activeKey = ActiveLetter.AL_NONE;
         }
         /// <summary>
@@ -941,7 +941,7 @@ namespace KeitaiKeyBoard
 
             //コンポジション(漢字確定前)のIMEのハンドルを取得
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
             if ((activeKey == ActiveLetter.AL_W) && (0 < ci_len)) {
                 string imestring = GetImeCompositionString(himc, ci_len);
@@ -1011,7 +1011,7 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
-                ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+                ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
                 ImmReleaseContext(wIMETextBox.Handle, himc);
                 return;
             }
@@ -1026,10 +1026,10 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, strBuilder1, strBuilder1.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
-            KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+            KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
             // AL_W marks key 0 as active, so a repeated press moves along the cycle above.
             activeKey = ActiveLetter.AL_W;
         }
@@ -1085,7 +1085,7 @@ namespace KeitaiKeyBoard
             IMETextBox wIMETextBox = imeTextBox_Text;
 
             int himc = ImmGetContext(wIMETextBox.Handle);
-            int ci_len = ImmGetCompositionString(himc, (int)ImeCompositionState.GCS_COMPSTR, null, 0);
+            int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
             string imestring = GetImeCompositionString(himc, ci_len);
             StringBuilder str = new StringBuilder(imestring);
 
@@ -1107,11 +1107,11 @@ namespace KeitaiKeyBoard
                 ImmSetConversionStatus(himc, conversion, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
-            ImmSetCompositionString(himc, (int)CompStr.SCS_SETSTR, str, str.Length * 2, null, 0);
+            ImmSetCompositionString(himc, SCS_SETSTR, str, str.Length * 2, null, 0);
             ImmReleaseContext(wIMETextBox.Handle, himc);
 
             if (!cycling) {
-                KeySend.SendInputKeyUpDown((ushort)VirtualKeyShort.RIGHT);
+                KeySend.SendInputKeyUpDown(Consts.KEY_RIGHT);
                 activeKey = letter;
             }
         }
