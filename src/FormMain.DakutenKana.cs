@@ -19,7 +19,7 @@ namespace KeitaiKeyBoard
 			// breaks.
 			Int32 hIMC = ImmGetContext(imeTextBox_Text.Handle);
 			// 日本語変換文字列の長さを取得
-			Int32 inStrLen = ImmGetCompositionString(hIMC, 8, null, 0);
+			Int32 inStrLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);
 			// A length of zero or less means nothing is being composed, and the key press then
 			// changes nothing.
 			if (inStrLen > 0)
@@ -87,16 +87,16 @@ namespace KeitaiKeyBoard
 						}
 						// The IME is notified and its conversion status set only when Consts.WinXP
 						// is 1, and always before the composition is written. This method passes
-						// 25 as the first status value where the katakana method passes 27.
+						// ConversionHiragana where the katakana method passes ConversionKatakana.
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 25u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 						}
 						// The length argument is in bytes, two per UTF-16 character, so a
 						// 3-character composition is passed as 6. When the last character matched
 						// no case, the composition is written back unchanged.
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						// The context is released with the same window handle it was taken from.
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
@@ -146,10 +146,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 25u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_S:
@@ -198,10 +198,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 25u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_T:
@@ -251,10 +251,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 25u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_H:
@@ -326,10 +326,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 25u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_Y:
@@ -362,10 +362,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 25u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_W:
@@ -383,10 +383,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 25u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					default:
@@ -409,7 +409,7 @@ namespace KeitaiKeyBoard
 			// the first status value passed when Consts.WinXP is 1 differ.
 			Int32 hIMC = ImmGetContext(imeTextBox_Text.Handle);
 			// 日本語変換文字列の長さを取得
-			Int32 inStrLen = ImmGetCompositionString(hIMC, 8, null, 0);
+			Int32 inStrLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);
 			if (inStrLen > 0)
 			{
 				String sTmp = this.GetImeCompositionString(hIMC, inStrLen);
@@ -467,12 +467,12 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
 							// The only difference from the hiragana method here is the first
-							// value, which is 27 instead of 25.
-							ImmSetConversionStatus(hIMC, 27u, 8u);
+							// value, ConversionKatakana instead of ConversionHiragana.
+							ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_K:
@@ -521,10 +521,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 27u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_S:
@@ -573,10 +573,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 27u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_T:
@@ -626,10 +626,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 27u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_H:
@@ -700,10 +700,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 27u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_Y:
@@ -736,10 +736,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 27u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_W:
@@ -757,10 +757,10 @@ namespace KeitaiKeyBoard
 						}
 						if (Consts.WinXP == 1)
 						{
-							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-							ImmSetConversionStatus(hIMC, 27u, 8u);
+							ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+							ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
 						}
-						ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+						ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					default:

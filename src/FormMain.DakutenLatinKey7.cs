@@ -68,7 +68,7 @@ namespace KeitaiKeyBoard
                         // new string is written, so the replacement lands in a fresh composition.
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -115,7 +115,7 @@ namespace KeitaiKeyBoard
                         // then write the whole string back.
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -154,7 +154,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -193,7 +193,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -232,7 +232,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -281,7 +281,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -320,7 +320,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -368,7 +368,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -444,7 +444,7 @@ namespace KeitaiKeyBoard
                         // half-width ASCII.
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -484,7 +484,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -523,7 +523,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -562,7 +562,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -601,7 +601,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -648,7 +648,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -687,7 +687,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -735,7 +735,7 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                             ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                                 IME_SMODE_PHRASEPREDICT);
                         }
@@ -776,7 +776,7 @@ namespace KeitaiKeyBoard
 
             if (Consts.WinXP == 1)
             {
-                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                     IME_SMODE_PHRASEPREDICT);
             }
@@ -837,7 +837,7 @@ namespace KeitaiKeyBoard
                 }
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     // On XP the native, Roman and full-width flags together select hiragana input,
                     // so the IME does not re-convert the replaced kana.
                     ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE |
@@ -860,7 +860,7 @@ namespace KeitaiKeyBoard
 
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE |
                         IME_CMODE_ROMAN |
                         IME_CMODE_NATIVE,
@@ -921,7 +921,7 @@ namespace KeitaiKeyBoard
                 }
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     // The katakana flag must stay in this mode set, or the IME would hold the row
                     // in hiragana.
                     ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE |
@@ -944,7 +944,7 @@ namespace KeitaiKeyBoard
 
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE |
                         IME_CMODE_KATAKANA |
                         IME_CMODE_NATIVE |
@@ -1028,7 +1028,7 @@ namespace KeitaiKeyBoard
                 }
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
 					ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
 						IME_SMODE_PHRASEPREDICT);
                 }
@@ -1047,7 +1047,7 @@ namespace KeitaiKeyBoard
 
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(hIMC, IME_CMODE_FULLSHAPE,
                         IME_SMODE_PHRASEPREDICT);
                 }
@@ -1121,7 +1121,7 @@ namespace KeitaiKeyBoard
                 }
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                         IME_SMODE_PHRASEPREDICT);
                 }
@@ -1139,7 +1139,7 @@ namespace KeitaiKeyBoard
 
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                         IME_SMODE_PHRASEPREDICT);
                 }
@@ -1169,7 +1169,7 @@ namespace KeitaiKeyBoard
 
             if (Consts.WinXP == 1)
             {
-                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
+                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(hIMC, IME_CMODE_ALPHANUMERIC,
                     IME_SMODE_PHRASEPREDICT);
             }

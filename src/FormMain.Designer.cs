@@ -531,8 +531,8 @@ namespace KeitaiKeyBoard
                 //expense work around for Windows XP.  
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(imeCon, 25, 8);
+                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(imeCon, ConversionHiragana, SentencePhrasePredict);
                 }
 
                 // The length is in bytes, two per UTF-16 char, so a three-character string passes
@@ -552,8 +552,8 @@ namespace KeitaiKeyBoard
                 //expense work around for Windows XP.  
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(imeCon, 25, 8);
+                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(imeCon, ConversionHiragana, SentencePhrasePredict);
                 }
 
                 ImmSetCompositionString(imeCon, Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);
@@ -614,8 +614,8 @@ namespace KeitaiKeyBoard
                 //expense work around for Windows XP.  
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(imeCon, 27, 8);
+                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(imeCon, ConversionKatakana, SentencePhrasePredict);
                 }
 
                 // Byte length again, two per char.
@@ -632,8 +632,8 @@ namespace KeitaiKeyBoard
                 //expense work around for Windows XP.  
                 if (Consts.WinXP == 1)
                 {
-                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(imeCon, 27, 8);
+                    ImmNotifyIME(imeCon, Consts.NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(imeCon, ConversionKatakana, SentencePhrasePredict);
                 }
 
                 ImmSetCompositionString(imeCon, Consts.SCS_SETSTR, comStr1, comStr1.Length * 2, null, 0);

@@ -97,8 +97,8 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
                         }
                         // The length is passed in bytes, and each UTF-16 character takes two
                         // bytes, so "Ab" is sent as 4.
@@ -137,8 +137,8 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
                         }
                         ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
                         ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -175,8 +175,8 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
                         }
                         ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
                         ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -213,8 +213,8 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
                         }
                         ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
                         ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -251,8 +251,8 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
                         }
                         ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
                         ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -299,8 +299,8 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
                         }
                         ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
                         ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -337,8 +337,8 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
                         }
                         ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
                         ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -383,8 +383,8 @@ namespace KeitaiKeyBoard
                         }
                         if (Consts.WinXP == 1)
                         {
-                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
                         }
                         ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
                         ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -415,8 +415,8 @@ namespace KeitaiKeyBoard
             CompStr.Append('#');
             if (Consts.WinXP == 1)
             {
-                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                ImmSetConversionStatus(hIMC, 0, Consts.IME_SMODE_PHRASEPREDICT);
+                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                ImmSetConversionStatus(hIMC, ConversionAlphanumeric, Consts.IME_SMODE_PHRASEPREDICT);
             }
             ImmSetCompositionString(hIMC, Consts.SCS_SETSTR, CompStr, CompStr.Length * 2, null, 0);
             ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -541,12 +541,12 @@ namespace KeitaiKeyBoard
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
                 message.Result = new IntPtr(0);
             }
-            // Returning 3 (MA_NOACTIVATE) without calling the base procedure keeps a mouse click
+            // Returning MA_NOACTIVATE without calling the base procedure keeps a mouse click
             // from activating this window. Focus stays in the window the user is typing into, and
             // the keypad only takes input when it explicitly focuses its own text box.
             if (message.Msg == WM_MOUSEACTIVATE)
             {
-                message.Result = new IntPtr(3);
+                message.Result = new IntPtr(MA_NOACTIVATE);
                 return;
             }
             // Only activation (non-zero wParam) is handled here; deactivation falls straight
@@ -878,8 +878,7 @@ namespace KeitaiKeyBoard
         private void noFocusButton_CONVERT_Click(object sender, EventArgs e)
         {
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int ConvENGACK = 0;
-            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 2, ConvENGACK);
+            ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CONVERT, 0);
             ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             activeKey = ActiveLetter.AL_NONE;
         }
@@ -1014,8 +1013,8 @@ namespace KeitaiKeyBoard
                     preCompStr = preCompStr.Remove(preCompStr.Length - 1);
                     if (Consts.WinXP == 1)
                     {
-                        ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                        ImmSetConversionStatus(hIMC, 25, Consts.IME_SMODE_PHRASEPREDICT);
+                        ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                        ImmSetConversionStatus(hIMC, ConversionHiragana, Consts.IME_SMODE_PHRASEPREDICT);
                     }
                     // When the last character is removed, the composition is cleared with a null
                     // buffer and length 0, instead of writing an empty string.

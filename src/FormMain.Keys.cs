@@ -8,8 +8,6 @@ namespace KeitaiKeyBoard
 {
     public partial class FormMain : Form
     {
-        //ImmNotifyIMEの第三引数(未確定文字列を確定)
-        private const int CompositionComplete = 4;
         //ImmSetConversionStatusに渡す変換モード
         private const uint ConversionAlphanumeric = 0;       //半角英数
         /// <summary>
@@ -90,7 +88,7 @@ namespace KeitaiKeyBoard
                     // On XP the composition is first notified, then the conversion mode is forced
                     // to full-width alphanumeric, and only then is the string set. The order means
                     // the new composition string is written after the mode change.
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -109,7 +107,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('Ｄ');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -176,7 +174,7 @@ namespace KeitaiKeyBoard
                 }
                 //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -191,7 +189,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('D');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -218,7 +216,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('3');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -275,7 +273,7 @@ namespace KeitaiKeyBoard
                 }
                 //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -290,7 +288,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('か');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -343,7 +341,7 @@ namespace KeitaiKeyBoard
                 }
                 //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionKatakana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -358,7 +356,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('カ');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionKatakana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -421,7 +419,7 @@ namespace KeitaiKeyBoard
                 }
                 //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -436,7 +434,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('Ａ');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -498,7 +496,7 @@ namespace KeitaiKeyBoard
                 }
                 //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -513,7 +511,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('A');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -540,7 +538,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('2');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -623,7 +621,7 @@ namespace KeitaiKeyBoard
                 }
                  //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -644,7 +642,7 @@ namespace KeitaiKeyBoard
 
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -720,7 +718,7 @@ namespace KeitaiKeyBoard
                 }
                     //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionKatakana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -735,7 +733,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('ア');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionKatakana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -800,7 +798,7 @@ namespace KeitaiKeyBoard
                 }
                 //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -815,7 +813,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('．');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionFullAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -879,7 +877,7 @@ namespace KeitaiKeyBoard
                 }
                 //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -894,7 +892,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('.');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -921,7 +919,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('1');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionAlphanumeric, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -1007,7 +1005,7 @@ namespace KeitaiKeyBoard
                 }
                 //Win XPの時はconversionの制御が必要
                 if (Consts.WinXP == 1) {
-                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                    ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                     ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
                 }
                 //未確定文字列をセットして表示をする。
@@ -1022,7 +1020,7 @@ namespace KeitaiKeyBoard
             strBuilder1.Append('わ');
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, ConversionHiragana, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。
@@ -1103,7 +1101,7 @@ namespace KeitaiKeyBoard
             }
             //Win XPの時はconversionの制御が必要
             if (Consts.WinXP == 1) {
-                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CompositionComplete, 0);
+                ImmNotifyIME(himc, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
                 ImmSetConversionStatus(himc, conversion, SentencePhrasePredict);
             }
             //未確定文字列をセットして表示をする。

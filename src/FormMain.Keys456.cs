@@ -13,7 +13,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_H && (0 < compLen))
             {
@@ -38,11 +38,11 @@ namespace KeitaiKeyBoard
                 }
                 if( Consts.WinXP == 1 )
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 25u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
 
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -55,11 +55,11 @@ namespace KeitaiKeyBoard
 
                 if( Consts.WinXP == 1 )
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 25u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
 
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -74,7 +74,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_H && (0 < compLen))
             {
@@ -99,11 +99,11 @@ namespace KeitaiKeyBoard
                 }
                 if( Consts.WinXP == 1 )
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 27u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
                 }
 
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -117,10 +117,10 @@ namespace KeitaiKeyBoard
 
                 if( Consts.WinXP == 1 )
                 {
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 27u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -136,7 +136,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_MNO && (0 < compLen))
             {
@@ -165,10 +165,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 8u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -183,10 +183,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 8u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -202,7 +202,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_MNO && (0 < compLen))
             {
@@ -231,10 +231,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 0u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -249,10 +249,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 0u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -269,7 +269,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             // 文字列取得
             string compStr = GetImeCompositionString(hIMC, compLen);
@@ -281,10 +281,10 @@ namespace KeitaiKeyBoard
             if( Consts.WinXP == 1 )
             {
 
-                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                ImmSetConversionStatus(hIMC, 0u, 8u);
+                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
             }
-            ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+            ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
             ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -298,7 +298,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_N && (0 < compLen))
             {
@@ -326,10 +326,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 25u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -345,10 +345,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 25u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -364,7 +364,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_N && (0 < compLen))
             {
@@ -391,10 +391,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 27u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -409,10 +409,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 27u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -426,7 +426,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_JKL && (0 < compLen))
             {
@@ -455,10 +455,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 8u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -473,10 +473,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 8u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -491,7 +491,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_JKL && (0 < compLen))
             {
@@ -502,8 +502,8 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 25u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
                 // 最後の１文字取得
                 char lastStr = getLastChar(compStr);
@@ -526,10 +526,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 0u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -544,10 +544,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 0u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -562,7 +562,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             // 文字列取得
             string compStr = GetImeCompositionString(hIMC, compLen);
@@ -573,10 +573,10 @@ namespace KeitaiKeyBoard
             if( Consts.WinXP == 1 )
             {
 
-                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                ImmSetConversionStatus(hIMC, 0u, 8u);
+                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
             }
-            ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+            ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
             ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -590,7 +590,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_T && (0 < compLen))
             {
@@ -617,10 +617,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 25u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -634,10 +634,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 25u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
@@ -653,7 +653,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_T && (0 < compLen))
             {
@@ -681,10 +681,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 27u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -698,10 +698,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 27u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionKatakana, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -716,7 +716,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_GHI && (0 < compLen))
             {
@@ -745,10 +745,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 8u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -762,10 +762,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 8u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionFullAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -780,7 +780,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             if (activeKey == ActiveLetter.AL_GHI && (0 < compLen))
             {
@@ -791,8 +791,8 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 25u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
                 // 最後の１文字取得
                 char lastStr = getLastChar(compStr);
@@ -815,10 +815,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 0u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
             }
@@ -832,10 +832,10 @@ namespace KeitaiKeyBoard
                 if( Consts.WinXP == 1 )
                 {
 
-                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                    ImmSetConversionStatus(hIMC, 0u, 8u);
+                    ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                    ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
                 }
-                ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+                ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
                 ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 
@@ -850,7 +850,7 @@ namespace KeitaiKeyBoard
         {
             // ＩＭＥ取得
             int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
-            int compLen = ImmGetCompositionString(hIMC, 0x0008, null, 0);        // 文字数取得
+            int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);        // 文字数取得
 
             // 文字列取得
             string compStr = GetImeCompositionString(hIMC, compLen);
@@ -861,10 +861,10 @@ namespace KeitaiKeyBoard
             if( Consts.WinXP == 1 )
             {
 
-                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, 4, 0);
-                ImmSetConversionStatus(hIMC, 0u, 8u);
+                ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                ImmSetConversionStatus(hIMC, ConversionAlphanumeric, SentencePhrasePredict);
             }
-            ImmSetCompositionString(hIMC, 9, sb, sb.Length * 2, null, 0);
+            ImmSetCompositionString(hIMC, SCS_SETSTR, sb, sb.Length * 2, null, 0);
 
             ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 

@@ -24,7 +24,7 @@ namespace KeitaiKeyBoard
             // GCS_COMPSTR (0x0008) with a null buffer and size 0 returns the composition length in
             // bytes, not chars, so one composed char gives 2. A result of zero or less means
             // nothing is being composed, and no change is made.
-            compLen = ImmGetCompositionString(context, 0x0008, null, 0);
+            compLen = ImmGetCompositionString(context, GCS_COMPSTR, null, 0);
 
             if (0 < compLen)
             {
@@ -95,21 +95,21 @@ namespace KeitaiKeyBoard
                         // value goes straight to the write.
                         if (1 == Consts.WinXP)
                         {
-                            // On this path the current composition is first cancelled (CPS_CANCEL,
-                            // 4), then the conversion mode is set, and only then is the new string
+                            // On this path the current composition is first cancelled (CPS_CANCEL),
+                            // then the conversion mode is set, and only then is the new string
                             // written. The write must stay after both calls, or the cancel would
                             // throw away the string just set.
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            // 0x001B combines the native, katakana, full-shape and roman-input
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            // ConversionKatakana combines the native, katakana, full-shape and roman-input
                             // mode flags, which is full-width katakana input. The English method
-                            // passes 0x0008 instead.
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            // passes ConversionFullAlphanumeric instead.
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
                         // SCS_SETSTR (0x0009) replaces the whole composition string. The length
                         // argument counts bytes, two per UTF-16 char, so a three-char composition
                         // such as "アイウ" passes 6. Passing result.Length alone would hand the IME
                         // only half the text.
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         // The context taken from ImmGetContext at the top is released here, after
                         // the write. Every key case repeats this write-and-release pair, so a new
                         // case needs both before its break.
@@ -144,10 +144,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_S:
@@ -176,10 +176,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_T:
@@ -214,10 +214,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_N:
@@ -246,10 +246,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_H:
@@ -278,10 +278,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_M:
@@ -310,10 +310,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_Y:
@@ -348,10 +348,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_R:
@@ -380,10 +380,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_W:
@@ -448,10 +448,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x001B, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionKatakana, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     default:
@@ -481,7 +481,7 @@ namespace KeitaiKeyBoard
             context = ImmGetContext(imeTextBox_Text.Handle);
             // The length is in bytes, as in PressPrevKatakana, so "ａｂ" gives 4. Zero or less means
             // there is no composition and nothing changes.
-            compLen = ImmGetCompositionString(context, 0x0008, null, 0);
+            compLen = ImmGetCompositionString(context, GCS_COMPSTR, null, 0);
 
             if (0 < compLen)
             {
@@ -529,14 +529,14 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            // 0x0008 alone is the full-shape flag without native mode, which is
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            // ConversionFullAlphanumeric is the full-shape flag alone, without native mode, which is
                             // full-width alphanumeric input. That matches the Ａ–ｚ characters this
                             // method writes.
-                            ImmSetConversionStatus(context, 0x0008, 0x0008);
+                            ImmSetConversionStatus(context, ConversionFullAlphanumeric, SentencePhrasePredict);
                         }
                         // The byte length is two per char, so "ＡＢｃ" passes 6.
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         // The release is repeated in every key case, just like the write before
                         // it.
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
@@ -571,10 +571,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x0008, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionFullAlphanumeric, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_GHI:
@@ -607,10 +607,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x0008, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionFullAlphanumeric, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_JKL:
@@ -643,10 +643,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x0008, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionFullAlphanumeric, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_MNO:
@@ -679,10 +679,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x0008, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionFullAlphanumeric, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_PQRS:
@@ -726,10 +726,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x0008, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionFullAlphanumeric, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_TUV:
@@ -762,10 +762,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x0008, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionFullAlphanumeric, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     case ActiveLetter.AL_WXYZ:
@@ -807,10 +807,10 @@ namespace KeitaiKeyBoard
                         }
                         if (1 == Consts.WinXP)
                         {
-                            ImmNotifyIME(context, NI_COMPOSITIONSTR, 4, 0);
-                            ImmSetConversionStatus(context, 0x0008, 0x0008);
+                            ImmNotifyIME(context, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+                            ImmSetConversionStatus(context, ConversionFullAlphanumeric, SentencePhrasePredict);
                         }
-                        ImmSetCompositionString(context, 0x0009, result, result.Length * 2, null, 0);
+                        ImmSetCompositionString(context, SCS_SETSTR, result, result.Length * 2, null, 0);
                         ImmReleaseContext(imeTextBox_Text.Handle, context);
                         break;
                     default:

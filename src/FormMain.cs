@@ -203,15 +203,14 @@ namespace KeitaiKeyBoard {
 		/// </summary>
 		private void PressPrevHiragana()
 		{
-			int iME1 = FormMain.ImmGetContext(this.imeTextBox_Text.Handle);
-			// Index 8 is GCS_COMPSTR. With a null buffer and zero length the call returns the size
-			// of the composition string in bytes rather than copying it, so zero or less means
-			// there is nothing to step back.
-			int num = FormMain.ImmGetCompositionString(iME1, 8, null, 0);
-			int num1 = num;
-			if (0 < num)
+			int hIMC = ImmGetContext(this.imeTextBox_Text.Handle);
+			// With a null buffer and zero length the call returns the size of the composition
+			// string in bytes rather than copying it, so zero or less means there is nothing to
+			// step back.
+			int compLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);
+			if (0 < compLen)
 			{
-				string imeCompositionString = this.GetImeCompositionString(iME1, num1);
+				string imeCompositionString = this.GetImeCompositionString(hIMC, compLen);
 				// Shows the composition string as read, before it is changed.
 				this.label1.Text = imeCompositionString;
 				char lastChar = this.getLastChar(imeCompositionString);
@@ -291,22 +290,21 @@ namespace KeitaiKeyBoard {
 										break;
 									}
 							}
-							// 21 is NI_COMPOSITIONSTR and 4 is CPS_CANCEL, so the open composition
-							// is cancelled before the new string is set. 25 is IME_CMODE_NATIVE,
-							// IME_CMODE_FULLSHAPE and IME_CMODE_ROMAN together (1 + 8 + 16), and 8
-							// is IME_SMODE_PHRASEPREDICT.
+							// The open composition is cancelled before the new string is set.
+							// ConversionHiragana is IME_CMODE_NATIVE, IME_CMODE_FULLSHAPE and IME_CMODE_ROMAN
+							// together (1 + 8 + 16), and SentencePhrasePredict is IME_SMODE_PHRASEPREDICT.
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							// 9 is SCS_SETSTR (GCS_COMPREADSTR | GCS_COMPSTR). This overload is
+							// SCS_SETSTR is GCS_COMPREADSTR | GCS_COMPSTR. This overload is
 							// declared Unicode, so the length is given in bytes as two per UTF-16
 							// char; for example, three kana give 6.
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
 							// The context taken at the top of the method is released here, once
 							// per handled key.
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// Forward order is かきくけこ, so か wraps to こ.
@@ -351,11 +349,11 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// Forward order is さしすせそ, so さ wraps to そ.
@@ -400,11 +398,11 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// The small っ is the sixth entry of this row: going back from た gives っ, and
@@ -456,11 +454,11 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// Forward order is なにぬねの, so な wraps to の.
@@ -505,11 +503,11 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// Forward order is はひふへほ, so は wraps to ほ.
@@ -554,11 +552,11 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// Forward order is まみむめも, so ま wraps to も.
@@ -603,11 +601,11 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// Forward order is やゆよゃゅょ: や wraps to ょ, and ゃ goes back to よ.
@@ -658,11 +656,11 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// Forward order is らりるれろ, so ら wraps to ろ.
@@ -707,11 +705,11 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// This key holds kana and punctuation in one ring, in the forward order わ を ん
@@ -818,24 +816,24 @@ namespace KeitaiKeyBoard {
 							}
 							if (Consts.WinXP == 1)
 							{
-								FormMain.ImmNotifyIME(iME1, 21, 4, 0);
-								FormMain.ImmSetConversionStatus(iME1, (uint)25, (uint)8);
+								ImmNotifyIME(hIMC, NI_COMPOSITIONSTR, CPS_CANCEL, 0);
+								ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
 							}
-							FormMain.ImmSetCompositionString(iME1, 9, stringBuilder, (int)stringBuilder.Length * 2, null, 0);
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmSetCompositionString(hIMC, SCS_SETSTR, stringBuilder, stringBuilder.Length * 2, null, 0);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							break;
 						}
 					// When no row key is active, nothing is written back to the composition.
 					default:
 						{
-							FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+							ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 							return;
 						}
 				}
 			}
 			else
 			{
-				FormMain.ImmReleaseContext(this.imeTextBox_Text.Handle, iME1);
+				ImmReleaseContext(this.imeTextBox_Text.Handle, hIMC);
 			}
 		}
 
