@@ -369,8 +369,7 @@ namespace KeitaiKeyBoard
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_W:
-						char ch0 = ch;
-						switch (ch0)
+						switch (ch)
 						{
 							case 'わ':
 								sb.Remove(sb.Length - 1, 1);
@@ -743,8 +742,7 @@ namespace KeitaiKeyBoard
 						ImmReleaseContext(imeTextBox_Text.Handle, hIMC);
 						break;
 					case ActiveLetter.AL_W:
-						char ch0 = ch;
-						switch (ch0)
+						switch (ch)
 						{
 							case 'ワ':
 								sb.Remove(sb.Length - 1, 1);

@@ -491,13 +491,13 @@ namespace KeitaiKeyBoard
             // IMEコンテキスト取得
             int imeCon = ImmGetContext(imeTextBox_Text.Handle);
             // 文字列取得
-            int checkRes = ImmGetCompositionString(imeCon, Consts.GCS_COMPSTR, null, 0);
+            int compLen = ImmGetCompositionString(imeCon, Consts.GCS_COMPSTR, null, 0);
 
             // Cycle only when the previous key was also さ and a composition string exists; a zero
             // or negative length means nothing is being composed, so a fresh さ is appended.
-            if ((activeKey == ActiveLetter.AL_S) && (0 < checkRes))
+            if ((activeKey == ActiveLetter.AL_S) && (0 < compLen))
             {
-                string lastStr1 = GetImeCompositionString(imeCon, checkRes);
+                string lastStr1 = GetImeCompositionString(imeCon, compLen);
                 label1.Text = lastStr1;
                 char lastChar = getLastChar(lastStr1);
                 StringBuilder comStr1 = new StringBuilder(lastStr1);
@@ -545,7 +545,7 @@ namespace KeitaiKeyBoard
             else
             {
                 // 文字列を取得
-                string lastStr1 = GetImeCompositionString(imeCon, checkRes);
+                string lastStr1 = GetImeCompositionString(imeCon, compLen);
                 StringBuilder comStr1 = new StringBuilder(lastStr1);
                 comStr1.Append('さ');
 
@@ -576,13 +576,13 @@ namespace KeitaiKeyBoard
             // IMEコンテキスト取得
             int imeCon = ImmGetContext(imeTextBox_Text.Handle);
             // 文字列取得
-            int checkRes = ImmGetCompositionString(imeCon, Consts.GCS_COMPSTR, null, 0);
+            int compLen = ImmGetCompositionString(imeCon, Consts.GCS_COMPSTR, null, 0);
 
             // The same rule as hiragana mode: cycle only on a repeated さ key with a non-empty
             // composition.
-            if ((activeKey == ActiveLetter.AL_S) && (0 < checkRes))
+            if ((activeKey == ActiveLetter.AL_S) && (0 < compLen))
             {
-                string lastStr1 = GetImeCompositionString(imeCon, checkRes);
+                string lastStr1 = GetImeCompositionString(imeCon, compLen);
                 label1.Text = lastStr1;
                 char lastChar = getLastChar(lastStr1);
                 StringBuilder comStr1 = new StringBuilder(lastStr1);
@@ -625,7 +625,7 @@ namespace KeitaiKeyBoard
             else
             {
                 // 文字列を取得
-                string lastStr1 = GetImeCompositionString(imeCon, checkRes);
+                string lastStr1 = GetImeCompositionString(imeCon, compLen);
                 StringBuilder comStr1 = new StringBuilder(lastStr1);
                 comStr1.Append('サ');
 

@@ -565,9 +565,7 @@ namespace KeitaiKeyBoard
             int himc = ImmGetContext(wIMETextBox.Handle);
             int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
-            // The comparison is with the literal 0, so it matches whichever ActiveLetter member
-            // has the underlying value zero. The append path below stores AL_A.
-            if ((activeKey == 0) && (0 < ci_len)) {
+            if ((activeKey == ActiveLetter.AL_A) && (0 < ci_len)) {
                 string imestring = GetImeCompositionString(himc, ci_len);
                 label1.Text  = imestring;
                 char ch = getLastChar(imestring);
@@ -664,9 +662,7 @@ namespace KeitaiKeyBoard
             int himc = ImmGetContext(wIMETextBox.Handle);
             int ci_len = ImmGetCompositionString(himc, GCS_COMPSTR, null, 0);
 
-            // This uses the same literal-0 comparison as Press1Hiragana, while the append path
-            // stores AL_A.
-            if ((activeKey == 0) && (0 < ci_len)) {
+            if ((activeKey == ActiveLetter.AL_A) && (0 < ci_len)) {
                 string imestring = GetImeCompositionString(himc, ci_len);
                 label1.Text = imestring;
                 char ch = getLastChar(imestring);

@@ -22,11 +22,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'は': sb.Remove(sb.Length - 1, 1); sb.Append('ひ'); break;
                     case 'ひ': sb.Remove(sb.Length - 1, 1); sb.Append('ふ'); break;
@@ -83,11 +83,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'ハ': sb.Remove(sb.Length - 1, 1); sb.Append('ヒ'); break;
                     case 'ヒ': sb.Remove(sb.Length - 1, 1); sb.Append('フ'); break;
@@ -145,11 +145,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'Ｍ': sb.Remove(sb.Length - 1, 1); sb.Append('Ｎ'); break;
                     case 'Ｎ': sb.Remove(sb.Length - 1, 1); sb.Append('Ｏ'); break;
@@ -211,11 +211,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'M': sb.Remove(sb.Length - 1, 1); sb.Append('N'); break;
                     case 'N': sb.Remove(sb.Length - 1, 1); sb.Append('O'); break;
@@ -307,12 +307,12 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
                                 
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'な': sb.Remove(sb.Length - 1, 1); sb.Append('に'); break;
                     case 'に': sb.Remove(sb.Length - 1, 1); sb.Append('ぬ'); break;
@@ -373,11 +373,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'ナ': sb.Remove(sb.Length - 1, 1); sb.Append('ニ'); break;
                     case 'ニ': sb.Remove(sb.Length - 1, 1); sb.Append('ヌ'); break;
@@ -435,11 +435,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'Ｊ': sb.Remove(sb.Length - 1, 1); sb.Append('Ｋ'); break;
                     case 'Ｋ': sb.Remove(sb.Length - 1, 1); sb.Append('Ｌ'); break;
@@ -506,11 +506,11 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'J': sb.Remove(sb.Length - 1, 1); sb.Append('K'); break;
                     case 'K': sb.Remove(sb.Length - 1, 1); sb.Append('L'); break;
@@ -599,11 +599,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'た': sb.Remove(sb.Length - 1, 1); sb.Append('ち'); break;
                     case 'ち': sb.Remove(sb.Length - 1, 1); sb.Append('つ'); break;
@@ -662,11 +662,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'タ': sb.Remove(sb.Length - 1, 1); sb.Append('チ'); break;
                     case 'チ': sb.Remove(sb.Length - 1, 1); sb.Append('ツ'); break;
@@ -725,11 +725,11 @@ namespace KeitaiKeyBoard
                 label1.Text = compStr;
 
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'Ｇ': sb.Remove(sb.Length - 1, 1); sb.Append('Ｈ'); break;
                     case 'Ｈ': sb.Remove(sb.Length - 1, 1); sb.Append('Ｉ'); break;
@@ -795,11 +795,11 @@ namespace KeitaiKeyBoard
                     ImmSetConversionStatus(hIMC, ConversionHiragana, SentencePhrasePredict);
                 }
                 // 最後の１文字取得
-                char lastStr = getLastChar(compStr);
+                char lastChar = getLastChar(compStr);
 
                 StringBuilder sb = new StringBuilder(compStr);
 
-                switch (lastStr)
+                switch (lastChar)
                 {
                     case 'G': sb.Remove(sb.Length - 1, 1); sb.Append('H'); break;
                     case 'H': sb.Remove(sb.Length - 1, 1); sb.Append('I'); break;
