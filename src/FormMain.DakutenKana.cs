@@ -24,14 +24,14 @@ namespace KeitaiKeyBoard
 			// changes nothing.
 			if (inStrLen > 0)
 			{
-				String sTmp = this.GetImeCompositionString(hIMC, inStrLen);
+				String compStr = this.GetImeCompositionString(hIMC, inStrLen);
 				// The label shows the composition as it was read, before the swap.
-				label1.Text = sTmp;
+				label1.Text = compStr;
 
 				// Only this last character is tested. Everything before it is copied into sb and
 				// kept as it is.
-				char ch = this.getLastChar(sTmp);
-				StringBuilder sb = new StringBuilder(sTmp);
+				char ch = this.getLastChar(compStr);
+				StringBuilder sb = new StringBuilder(compStr);
 
 				// The row is chosen by the active key, not by the character. With AL_K active, a
 				// last 'さ' matches no case and is left as it is.
@@ -411,11 +411,11 @@ namespace KeitaiKeyBoard
 			Int32 inStrLen = ImmGetCompositionString(hIMC, GCS_COMPSTR, null, 0);
 			if (inStrLen > 0)
 			{
-				String sTmp = this.GetImeCompositionString(hIMC, inStrLen);
-				label1.Text = sTmp;
+				String compStr = this.GetImeCompositionString(hIMC, inStrLen);
+				label1.Text = compStr;
 
-				char ch = this.getLastChar(sTmp);
-				StringBuilder sb = new StringBuilder(sTmp);
+				char ch = this.getLastChar(compStr);
+				StringBuilder sb = new StringBuilder(compStr);
 
 				switch (this.activeKey)
 				{
